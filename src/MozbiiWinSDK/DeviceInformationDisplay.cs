@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Windows.Devices.Enumeration;
@@ -104,8 +105,25 @@ namespace MozbiiWinSDK
             OnPropertyChanged("IsPaired");
         }
 
+        /// <summary>
+        /// Loads the device's glyph thumbnail into GlyphBitmapImage and announces it. A BitmapImage
+        /// can be made only on a XAML thread; elsewhere, as in a console program, GlyphBitmapImage
+        /// stays null, since a failure in this async void method would end the process.
+        /// </summary>
         private async void UpdateGlyphBitmapImage()
         {
+            try
+            {
+                DeviceThumbnail deviceThumbnail = await deviceInfo.GetGlyphThumbnailAsync();
+                BitmapImage glyphBitmapImage = new BitmapImage();
+                await glyphBitmapImage.SetSourceAsync(deviceThumbnail);
+                GlyphBitmapImage = glyphBitmapImage;
+                OnPropertyChanged("GlyphBitmapImage");
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(" UpdateGlyphBitmapImage Error " + ex.Message);
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

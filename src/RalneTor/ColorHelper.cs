@@ -44,6 +44,17 @@ namespace RalneTor
             get { return _k; }
         }
     }
+
+    /// <summary>
+    /// Hue in degrees 0 to 360; saturation and value (brightness) in percent 0 to 100.
+    /// </summary>
+    public class HSVColor
+    {
+        public double Hue;
+        public double Saturation;
+        public double Value;
+    }
+
     public class AllColorStruct
     {
         public string Hex;
