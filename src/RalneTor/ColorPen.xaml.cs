@@ -260,6 +260,7 @@ namespace RalneTor
                     if (tempDevice != null)
                     {
                         isHid = true;
+                        tempDevice.Dispose();
                     }
                 }
                 
@@ -285,7 +286,12 @@ namespace RalneTor
         {
             await Task.Run(() =>
             {
-                ReadBattery();
+                // ReadBattery releases the service after each report, so the next tick reopens it
+                // through EnableGATTBatteryCharacteristic, which takes a fresh characteristic.
+                if (gattBatteryService == null)
+                    EnableGATTBatteryCharacteristic();
+                else
+                    ReadBattery();
                 scanBatteryTimer.Change(batteryScanFeq, Timeout.Infinite);
             });
         }
@@ -328,8 +334,11 @@ namespace RalneTor
                         batteryCharacteristic = batteryLevelCharacteristic;
 
                         ReadBattery();
+                        break;
                     }
                 }
+                // Reached only without a successful read, so this service is released.
+                resetBattery();
 
             }
 
@@ -362,7 +371,7 @@ namespace RalneTor
                     // format).
                     batteryLevel = result[0];
                     // The level is rounded up to the next icon in steps of ten. For example, 85
-                    // maps to 90.png and 91 to 100.png. A level of 0 falls to the default icon.
+                    // maps to 90.png and 91 to 100.png. A level of 0 shows 10.png, the lowest icon.
                     switch (batteryLevel)
                     {
                         case int ab when ab > 90:
@@ -392,7 +401,7 @@ namespace RalneTor
                         case int ab when (ab <= 20 && ab > 10):
                             batteryImage = "assets/20.png";
                             break;
-                        case int ab when (ab <= 10 && ab > 0):
+                        case int ab when (ab <= 10 && ab >= 0):
                             batteryImage = "assets/10.png";
                             break;
                         default:
@@ -403,9 +412,9 @@ namespace RalneTor
                     rootPage.NotifyUserBatteryLevel(batteryLevel, batteryStatus, batteryImage);
 
 
-                        // Disposing the service after each report means the next
-                        // EnableGATTBatteryCharacteristic call reopens it. batteryCharacteristic
-                        // is still kept and is read again on the next tick.
+                        // Disposing the service after each report means the next tick's
+                        // EnableGATTBatteryCharacteristic call reopens it and replaces
+                        // batteryCharacteristic.
                         await Task.Delay(1000);
                         resetBattery();
                 }

@@ -136,16 +136,18 @@ namespace RalneTor
 
                     var response = await client.PostAsync("https://api.colortool.example/api/color_usage", new StringContent(payLoad, Encoding.UTF8, "application/json"));
                     var response2 = await client.PostAsync("https://api.colortool.example/api/app_usage", new StringContent(appJson, Encoding.UTF8, "application/json"));
+                    response.EnsureSuccessStatusCode();
+                    response2.EnsureSuccessStatusCode();
 
-                    // Resetting only after both posts means a thrown exception keeps the current
-                    // picks for the next attempt.
+                    // Resetting only after both posts succeed means a thrown exception or an error
+                    // status keeps the current picks for the next attempt.
                     InitColorRecord();
                     this.parentWindow.Commander.tempApplicationRecord = new ApplicationRecord();
                 }
             }
             catch (Exception ex)
             {
-                //gen error
+                WriteToFile(" SendColorRecordAPI Error " + ex.Message);
             }
         }
 
