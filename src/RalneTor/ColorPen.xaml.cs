@@ -129,12 +129,12 @@ namespace RalneTor
 
         private async void btScannerCallback(object state)
         {
-            // The timer is one-shot and is re-armed only after btConnect_Click has been called, so
-            // scans never overlap on timer ticks. btConnect_Click is async void, so its awaited
+            // The timer is one-shot and is re-armed only after btConnect has been called, so
+            // scans never overlap on timer ticks. btConnect is async void, so its awaited
             // work can still be running when the next tick starts.
             await Task.Run(() =>
             {
-                btConnect_Click();
+                btConnect();
                 scanBTTimer.Change(btScanFeq, Timeout.Infinite);
             });
         }
@@ -170,20 +170,20 @@ namespace RalneTor
                     // Input report ID 0x0c carries the sensed colour; GetInputReportAsync throws
                     // when the pen is gone, which the catch below treats as a dropout.
                     var result = await device.GetInputReportAsync((ushort)0x000c);
-                    byte[] plainText = new byte[result.Data.Length];
-                    DataReader.FromBuffer(result.Data).ReadBytes(plainText);
+                    byte[] reportBytes = new byte[result.Data.Length];
+                    DataReader.FromBuffer(result.Data).ReadBytes(reportBytes);
 
                     // The colour sits at fixed offsets: red in byte 2, green in byte 4, blue in
                     // byte 6, so the report must be at least 7 bytes long. Alpha is always opaque.
-                    var cc = Windows.UI.Color.FromArgb(0xFF, plainText[2], plainText[4], plainText[6]);
+                    var cc = Windows.UI.Color.FromArgb(0xFF, reportBytes[2], reportBytes[4], reportBytes[6]);
                     
                     // Only a changed colour is reported, so the main window is not flooded every
                     // 500 ms while the pen keeps seeing the same colour.
                     if (currentColor != cc)
                     {
                         currentColor = cc;
-                        rootPage.NotifyUserWithMessage(BitConverter.ToString(plainText), NotifyType.ReportInfoMessage, CoreBTStatus.Connected);
-                        rootPage.NotifyUserColorChanged(cc, plainText);
+                        rootPage.NotifyUserWithMessage(BitConverter.ToString(reportBytes), NotifyType.ReportInfoMessage, CoreBTStatus.Connected);
+                        rootPage.NotifyUserColorChanged(cc, reportBytes);
                     }
                     
 
@@ -217,7 +217,7 @@ namespace RalneTor
         }
 
 
-        public async void btConnect_Click()
+        public async void btConnect()
         {
             IReadOnlyList<DeviceInformation> HidDevices = await DeviceInformation.FindAllAsync(HidDevice.GetDeviceSelector(usagePage, usageId, vendorId, productId));
 
@@ -374,34 +374,34 @@ namespace RalneTor
                     // maps to 90.png and 91 to 100.png. A level of 0 shows 10.png, the lowest icon.
                     switch (batteryLevel)
                     {
-                        case int ab when ab > 90:
+                        case int level when level > 90:
                             batteryImage = "assets/100.png";
                             break;
-                        case int ab when (ab <= 90 && ab > 80):
+                        case int level when (level <= 90 && level > 80):
                             batteryImage = "assets/90.png";
                             break;
-                        case int ab when (ab <= 80 && ab > 70):
+                        case int level when (level <= 80 && level > 70):
                             batteryImage = "assets/80.png";
                             break;
-                        case int ab when (ab <= 70 && ab > 60):
+                        case int level when (level <= 70 && level > 60):
                             batteryImage = "assets/70.png";
                             break;
-                        case int ab when (ab <= 60 && ab > 50):
+                        case int level when (level <= 60 && level > 50):
                             batteryImage = "assets/60.png";
                             break;
-                        case int ab when (ab <= 50 && ab > 40):
+                        case int level when (level <= 50 && level > 40):
                             batteryImage = "assets/50.png";
                             break;
-                        case int ab when (ab <= 40 && ab > 30):
+                        case int level when (level <= 40 && level > 30):
                             batteryImage = "assets/40.png";
                             break;
-                        case int ab when (ab <= 30 && ab > 20):
+                        case int level when (level <= 30 && level > 20):
                             batteryImage = "assets/30.png";
                             break;
-                        case int ab when (ab <= 20 && ab > 10):
+                        case int level when (level <= 20 && level > 10):
                             batteryImage = "assets/20.png";
                             break;
-                        case int ab when (ab <= 10 && ab >= 0):
+                        case int level when (level <= 10 && level >= 0):
                             batteryImage = "assets/10.png";
                             break;
                         default:

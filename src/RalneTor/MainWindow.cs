@@ -52,7 +52,7 @@ namespace RalneTor
         private ColorHelper ColorHelper;
         private Logger Logger;
 
-        CoreBTStatus perviousBtStatus;
+        CoreBTStatus previousBtStatus;
 
         // color pen manager
         private ColorPen coreColorPen;
@@ -96,15 +96,15 @@ namespace RalneTor
             this.Logger.logID = appPrefix;
             this.Logger.parentWindow = this;
 
-            String versionPath = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            this.Logger.WriteToFile("Version : " + appPrefix + versionPath);
+            String version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            this.Logger.WriteToFile("Version : " + appPrefix + version);
 
             this.Logger.WriteToFile("Installed Directory  " + System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location));
 
             var fileName = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
             this.Logger.WriteToFile("Config Path : " + fileName.ToString());
 
-            appVersion = versionPath;
+            appVersion = version;
             this.Logger.InitColorRecord();
         }
 
@@ -201,14 +201,14 @@ namespace RalneTor
         private void UpdateStatus(string strMessage, NotifyType type, CoreBTStatus btStatus)
         {
 
-            // perviousBtStatus turns repeated reports of the same state into no-ops, so images
+            // previousBtStatus turns repeated reports of the same state into no-ops, so images
             // change and the battery is read once per transition.
             switch (btStatus)
             {
                 case CoreBTStatus.Connected:
-                    if (perviousBtStatus != CoreBTStatus.Connected)
+                    if (previousBtStatus != CoreBTStatus.Connected)
                     {
-                        perviousBtStatus = CoreBTStatus.Connected;
+                        previousBtStatus = CoreBTStatus.Connected;
                         btnBTStatusImg.Source = new BitmapImage(new Uri("assets/BT on.png", UriKind.RelativeOrAbsolute));
 
 						battery.Visibility = System.Windows.Visibility.Visible;
@@ -219,9 +219,9 @@ namespace RalneTor
                     }
                     break;
                 case CoreBTStatus.Disconnected:
-                    if (perviousBtStatus != CoreBTStatus.Disconnected)
+                    if (previousBtStatus != CoreBTStatus.Disconnected)
                     {
-                        perviousBtStatus = CoreBTStatus.Disconnected;
+                        previousBtStatus = CoreBTStatus.Disconnected;
                         btnBTStatusImg.Source = new BitmapImage(new Uri("assets/BT off.png", UriKind.RelativeOrAbsolute));
 					
 						battery.Visibility = System.Windows.Visibility.Hidden;
@@ -278,10 +278,10 @@ namespace RalneTor
 
         private void btnFaq_Click(object sender, RoutedEventArgs e)
         {
-			String versionPath = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+			String version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             SettingWindow settingWindow = new SettingWindow();
             // Same format as the startup log line: the prefix followed by the assembly version.
-            settingWindow.appVersion = "● Version :" + appPrefix + versionPath;
+            settingWindow.appVersion = "● Version :" + appPrefix + version;
             settingWindow.HidePenSettingInfo();
             settingWindow.Show();
 		}

@@ -43,7 +43,7 @@ namespace RalneTor
             this.ColorRecord.vender = parentWindow.appVender;
             this.ColorRecord.version = parentWindow.appVersion;
             this.ColorRecord.app = parentWindow.appName;
-            StarWebAPITimer();
+            StartWebAPITimer();
         }
         public void LogCurrentColor(bool isScreenPicking, int iR, int iG, int iB)
         {
@@ -66,7 +66,7 @@ namespace RalneTor
         /// The timer field is static, so only the first call creates it; later calls, including the
         /// one after each upload, leave the running timer alone.
         /// </summary>
-        public void StarWebAPITimer()
+        public void StartWebAPITimer()
         {
             if (webAPITimer == null)
             {
