@@ -269,9 +269,9 @@ namespace RalneTor
         {
             AllColorStruct retObj = new AllColorStruct();
 
-            CmykColor mCmyk = ConvertRgbToCmyk(Convert.ToInt32(iR), Convert.ToInt32(iG), Convert.ToInt32(iB));
+            CmykColor mCmyk = ConvertRgbToCmyk(iR, iG, iB);
             double[] mLab = RgbToLab(iR, iG, iB);
-            string curHex = "#" + Convert.ToInt32(iR).ToString("X2") + Convert.ToInt32(iG).ToString("X2") + Convert.ToInt32(iB).ToString("X2");
+            string curHex = "#" + iR.ToString("X2") + iG.ToString("X2") + iB.ToString("X2");
             HSVColor mHSB = GetHSV(Color.FromArgb(iR, iG, iB));
 
             retObj.Hex = curHex;

@@ -169,7 +169,7 @@ namespace RalneTor
                 {
                     // Input report ID 0x0c carries the sensed colour; GetInputReportAsync throws
                     // when the pen is gone, which the catch below treats as a dropout.
-                    var result = await device.GetInputReportAsync((ushort)0x000c);
+                    var result = await device.GetInputReportAsync(0x000c);
                     byte[] reportBytes = new byte[result.Data.Length];
                     DataReader.FromBuffer(result.Data).ReadBytes(reportBytes);
 

@@ -102,7 +102,7 @@ namespace RalneTor
             this.Logger.WriteToFile("Installed Directory  " + System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location));
 
             var fileName = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
-            this.Logger.WriteToFile("Config Path : " + fileName.ToString());
+            this.Logger.WriteToFile("Config Path : " + fileName);
 
             appVersion = version;
             this.Logger.InitColorRecord();
@@ -131,9 +131,9 @@ namespace RalneTor
             // Every call is counted, so the first color received is never passed to LogNewColor.
             counterOfColored++;
             // R, G and B sit at bytes 2, 4 and 6, so inputBytes needs at least 7 bytes.
-            iR = Convert.ToInt32(inputBytes[2]);
-            iG = Convert.ToInt32(inputBytes[4]);
-            iB = Convert.ToInt32(inputBytes[6]);
+            iR = inputBytes[2];
+            iG = inputBytes[4];
+            iB = inputBytes[6];
             cR = iR.ToString();
             cG = iG.ToString();
             cB = iB.ToString();

@@ -48,7 +48,7 @@ namespace RalneTor
         public void LogCurrentColor(bool isScreenPicking, int iR, int iG, int iB)
         {
             // X2 pads each channel to two uppercase hex digits, so 255, 8, 0 gives "#FF0800".
-            string thisHex = "#" + Convert.ToInt32(iR).ToString("X2") + Convert.ToInt32(iG).ToString("X2") + Convert.ToInt32(iB).ToString("X2");
+            string thisHex = "#" + iR.ToString("X2") + iG.ToString("X2") + iB.ToString("X2");
 
             if (isScreenPicking)
             {
